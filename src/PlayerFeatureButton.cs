@@ -54,7 +54,7 @@ public class PlayerFeatureButton : MonoBehaviour {
       featuresIcons[FeatureId].SetActive(true);
     }
 
-    if (ressourceType == ResourceType.Gem) {
+    if (ressourceType == ResourceType.Gems) {
       gemsIcon.SetActive(true);
       crownsIcon.SetActive(false);
     } else if (ressourceType == ResourceType.Crowns) {
@@ -69,7 +69,7 @@ public class PlayerFeatureButton : MonoBehaviour {
     } else {
       buttonUpgrade.SetActive(true);
       upgradeCost = PlayerLevels.instance.GetUpgradeFeatureCost(selectedWheelIndex, FeatureId);
-      if (ressourceType == ResourceType.Gem) {
+      if (ressourceType == ResourceType.Gems) {
         costGemsText.gameObject.SetActive(true);
         costCrownsText.gameObject.SetActive(false);
         costGemsText.text = upgradeCost.ToString();
@@ -101,7 +101,7 @@ public class PlayerFeatureButton : MonoBehaviour {
     }
 
     var paid = false;
-    if (ressourceType == ResourceType.Gem) {
+    if (ressourceType == ResourceType.Gems) {
       // upgradeCost comes from the last Refresh, so the price charged is the one on screen.
       if (upgradeCost > PlayerLevels.instance.playerData.gems) {
         paid = false;

@@ -40,7 +40,7 @@ public class PlayerLevels : MonoBehaviour {
     var crowns = playerData.crowns;
     for (int i = 0; i < SaveSystem.instance.playerFeaturesTemplate.Length; i++) {
       var cost = GetUpgradeFeatureCost(selectedWheelIndex, i);
-      if (SaveSystem.instance.playerFeaturesTemplate[i].costRessourceType == ResourceType.Gem && cost <= gems) {
+      if (SaveSystem.instance.playerFeaturesTemplate[i].costRessourceType == ResourceType.Gems && cost <= gems) {
         gems -= cost;
         result++;
       } else if (SaveSystem.instance.playerFeaturesTemplate[i].costRessourceType == ResourceType.Crowns && cost <= crowns) {

@@ -1,0 +1,10 @@
+/// <summary>
+/// One music track per game state.
+/// </summary>
+public enum MusiqueType
+{
+    startMusic,
+    menuMusic,
+    deathMusic,
+    victoryMusic,
+}
