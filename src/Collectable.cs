@@ -34,7 +34,7 @@ public class Collectable : MonoBehaviour
 
             // The minimum gap between visible pickups depends on the player's feature level for
             // the spawn challenge.
-            var challengeInterval = PlayerLevels.instance.CalcFeatureIncraseBylevel(lastDisplayTime, PlayerLevels.instance.GetPlayerFeatureLevel(-1, FeatureLevelCodes.CollectableSpawnChallenge));
+            var challengeInterval = PlayerLevels.instance.CalcFeatureIncraseBylevel(displayTimeInterval, PlayerLevels.instance.GetPlayerFeatureLevel(-1, FeatureLevelCodes.CollectableSpawnChallenge));
 
             if (Time.time - lastDisplayTime < challengeInterval)
             {

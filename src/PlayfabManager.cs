@@ -290,7 +290,7 @@ public class PlayfabManager : MonoBehaviour
 
                 for (int i = 0; i < SaveSystem.instance.playerTemplates.Length; i++)
                 {
-                    PlayFab.Json.JsonObject[] levelFeaturesDictionary = PlayFab.Json.JsonWrapper.DeserializeObject<PlayFab.Json.JsonObject[]>(((PlayFab.Json.JsonObject)levelFeaturesList[0])["Value"].ToString());
+                    PlayFab.Json.JsonObject[] levelFeaturesDictionary = PlayFab.Json.JsonWrapper.DeserializeObject<PlayFab.Json.JsonObject[]>(((PlayFab.Json.JsonObject)levelFeaturesList[i])["Value"].ToString());
                     for (int j = 0; j < SaveSystem.instance.playerFeaturesTemplate.Length; j++)
                     {
                         playerData.levelFeatures[i][j] = int.Parse(((PlayFab.Json.JsonObject)levelFeaturesDictionary[j])["Value"].ToString());
@@ -300,6 +300,10 @@ public class PlayfabManager : MonoBehaviour
 				{
 					Debug.Log("<b><color=red>(PlayfabManager) Error: Cloud playerData format incorect !</color></b>");
 				}
+				else if (PlayerLevels.instance != null)
+				{
+					PlayerLevels.instance.playerData = playerData;
+				}
 			}
         }, (error) =>
         {
@@ -307,14 +311,14 @@ public class PlayfabManager : MonoBehaviour
         });
 	}
 
-	public void UpdatePlayerData()
+	public void UpdatePlayerData(PlayerData playerData)
 	{
         if (string.IsNullOrEmpty(playFabId))
         {
             return;
         }
 
-        string dataString = PlayFab.Json.JsonWrapper.SerializeObject(PlayerLevels.instance.playerData);
+        string dataString = PlayFab.Json.JsonWrapper.SerializeObject(playerData);
 
 		ExecuteCloudScriptRequest request = new ExecuteCloudScriptRequest
         {

@@ -45,7 +45,7 @@ public class SaveSystem : MonoBehaviour
         formatter.Serialize(stream, playerData);
         stream.Close();
 
-        PlayfabManager.instance.UpdatePlayerData();
+        PlayfabManager.instance.UpdatePlayerData(playerData);
         Debug.Log("(SaveSystem) Player local Data Saved!");
     }
 
