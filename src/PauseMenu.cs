@@ -17,9 +17,10 @@ public class PauseMenu : MonoBehaviour {
       Destroy(this);
     }
 
-    // AudioListener.pause is global and survives scene loads, so it is cleared whenever this menu
-    // wakes.
+    // AudioListener.pause and gameIsPaused are global and survive scene loads, so they are cleared
+    // whenever this menu wakes.
     AudioListener.pause = false;
+    gameIsPaused = false;
   }
 
   void OnApplicationPause(bool pauseStatus) {

@@ -79,6 +79,7 @@ public class SaveSystem : MonoBehaviour
             {
                 Debug.Log("<b>GameManager.instance == null</b>");
             }
+            InitPlayerCoroutine = StartInitPlayer();
             StartCoroutine(InitPlayerCoroutine);
         }
 
