@@ -146,6 +146,7 @@ public static class Host
             var image = child.GetComponent<Image>();
             var value = text != null && !string.IsNullOrEmpty(text.text) ? text.text
                 : child.GetComponent<Slider>() is Slider slider ? slider.value.ToString("0.0", CultureInfo.InvariantCulture)
+                : child.GetComponent<RawImage>()?.texture is Texture2D picture ? "picture of " + picture.data.Length + " bytes"
                 : image != null && (child.name.EndsWith("Fill") || child.name == "ProgressBar") ? image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture)
                 : image != null && Global.instance != null && image.color.Equals(Global.instance.trueColor) ? "on"
                 : image != null && Global.instance != null && image.color.Equals(Global.instance.falseColor) ? "off" : null;

@@ -330,7 +330,7 @@ public static class Scenes
         var water = Obj("Water");
         water.AddComponent<MeshFilter>();
         water.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "Water" };
-        water.AddComponent<SlideUvs>();
+        Inspector(water.AddComponent<SlideUvs>(), "speedX", 0.1f);
         var note = Obj("EditorNote").AddComponent<ShowConditions>();
         note.hideOnStart = true;
         note.comments = "Level design notes, hidden when playing.";
@@ -397,8 +397,8 @@ public static class Scenes
         var timedGem = Pickup(impact, ResourceType.Gems, 3);
         var timedCrown = Pickup(impact, ResourceType.Crowns, 3);
         var crate = Breakable("Crate", impact, new Vector3(0, 0.75f, 0), new Vector3(1.5f, 1.5f, 1.5f), 20);
-        var low = Breakable("LowObstacle", impact, new Vector3(0, 0.5f, 0), new Vector3(10, 1, 1), 50);
-        var high = Breakable("HighObstacle", impact, new Vector3(0, 1.9f, 0), new Vector3(10, 2.2f, 1), 50);
+        var low = Breakable("LowObstacle", impact, new Vector3(0, 0.5f, 0), new Vector3(20, 1, 1), 50);
+        var high = Breakable("HighObstacle", impact, new Vector3(0, 1.9f, 0), new Vector3(20, 2.2f, 1), 50);
 
         var start = new[]
         {
@@ -413,12 +413,13 @@ public static class Scenes
         {
             Tile("Crates", t => { foreach (var z in new[] { 2, 6, 13.5f, 21, 29, 33 }) Put(crate, t, 0, z); }),
             Tile("Jump", t => { Put(low, t, 0, 20); Put(gem, t, 0, 17, 3.5f); Put(gem, t, 0, 20, 4); Put(gem, t, 0, 23, 3.5f); }),
-            Tile("Crouch", t => { Put(high, t, 0, 20); Put(crown, t, 0, 28); Put(crown, t, 0, 32); }),
+            Tile("Crouch", t => { Put(crown, t, 0, 5); Put(crown, t, 0, 12); Put(high, t, 0, 30); }),
             Tile("Group", t =>
             {
                 var group = Obj("GemGroup", t).AddComponent<CollectablesGroup>();
                 group.collectables = new Collectable[6];
                 for (int i = 0; i < 6; i++) group.collectables[i] = Put(gem, group.transform, 0, 5 + 5 * i).GetComponent<Collectable>();
+                Put(crown, t, 0, 33);
             }),
             Tile("Timed", t => { Put(timedGem, t, 0, 10); Put(timedCrown, t, 0, 25); }),
         };
@@ -429,10 +430,10 @@ public static class Scenes
                 var bonefire = Obj("Bonfire", t).AddComponent<Bonefire>();
                 bonefire.transform.localPosition = new Vector3(0, 0, 28);
                 bonefire.fireworks = Obj("Fireworks", bonefire.transform);
-                var goTo = Box("GoToBonfire", t, new Vector3(0, 2.5f, 8), new Vector3(10, 5, 1), trigger: true).AddComponent<TrigerActions>();
+                var goTo = Box("GoToBonfire", t, new Vector3(0, 2.5f, 8), new Vector3(20, 5, 1), trigger: true).AddComponent<TrigerActions>();
                 goTo.goToBonefire = true;
                 goTo.bonefire = bonefire;
-                var finish = Box("FinishLevel", t, new Vector3(0, 2.5f, 22), new Vector3(10, 5, 1), trigger: true).AddComponent<TrigerActions>();
+                var finish = Box("FinishLevel", t, new Vector3(0, 2.5f, 22), new Vector3(20, 5, 1), trigger: true).AddComponent<TrigerActions>();
                 finish.finsishGameLevel = true;
                 finish.bonefire = bonefire;
             }),
@@ -443,7 +444,7 @@ public static class Scenes
     static GameObject Tile(string name, System.Action<Transform> content)
     {
         var tile = Obj(name);
-        Box("Ground", tile.transform, new Vector3(0, -0.5f, 17.5f), new Vector3(10, 1, 35), "Ground");
+        Box("Ground", tile.transform, new Vector3(0, -0.5f, 17.5f), new Vector3(20, 1, 35), "Ground");
         content(tile.transform);
         return tile;
     }
@@ -458,7 +459,7 @@ public static class Scenes
 
     static void Tutorial(Transform tile, int index, float z, bool panel)
     {
-        var tutorial = Box("Tutorial" + index, tile, new Vector3(0, 2.5f, z), new Vector3(10, 5, 1), trigger: true).AddComponent<TutorialActions>();
+        var tutorial = Box("Tutorial" + index, tile, new Vector3(0, 2.5f, z), new Vector3(20, 5, 1), trigger: true).AddComponent<TutorialActions>();
         tutorial.tutorialIndex = index;
         tutorial.showTutorialUIOntrigger = panel;
         tutorial.showTutorialUIOntriggerIndex = index;
@@ -528,6 +529,10 @@ public static class Scenes
         for (int i = 0; i < 5; i++) button.levelsIcons[i] = Fill("LevelIcon" + i, button.transform);
         return button.gameObject;
     });
+
+    /// <summary>Sets a [SerializeField] private field, as the inspector does.</summary>
+    static void Inspector(Component component, string field, object value) =>
+        component.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(component, value);
 
     static GameObject Obj(string name, Transform parent = null, bool active = true)
     {

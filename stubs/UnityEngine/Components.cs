@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
-using System.Threading.Tasks;
 using UnityEngine.Events;
 using UnityEngine.SocialPlatforms;
 
@@ -248,30 +247,32 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
 
+        /// <summary>Answered at once: the game runs faster than real time, so nothing is left pending.</summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            var task = Task.Run(async () =>
+            var uri = Uri.TryCreate(url, UriKind.Absolute, out var u) ? u : null;
+            if (uri != null && uri.IsFile && File.Exists(uri.LocalPath)) downloadHandler.data = File.ReadAllBytes(uri.LocalPath);
+            else if (uri != null && uri.IsFile) Fail(false, "HTTP/1.1 404 Not Found");
+            else if (uri != null && uri.IsLoopback)
             {
-                var uri = Uri.TryCreate(url, UriKind.Absolute, out var u) ? u : null;
-                if (uri != null && uri.IsFile)
+                try
                 {
-                    if (File.Exists(uri.LocalPath)) downloadHandler.data = File.ReadAllBytes(uri.LocalPath);
-                    else { isHttpError = true; error = "HTTP/1.1 404 Not Found"; }
+                    using var client = new HttpClient();
+                    var response = client.GetAsync(uri).GetAwaiter().GetResult();
+                    if (response.IsSuccessStatusCode) downloadHandler.data = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
+                    else Fail(false, "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase);
                 }
-                else if (uri != null && uri.IsLoopback)
-                {
-                    try
-                    {
-                        using var client = new HttpClient();
-                        var response = await client.GetAsync(uri);
-                        if (response.IsSuccessStatusCode) downloadHandler.data = await response.Content.ReadAsByteArrayAsync();
-                        else { isHttpError = true; error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase; }
-                    }
-                    catch (HttpRequestException e) { isNetworkError = true; error = e.Message; }
-                }
-                else { isNetworkError = true; error = "Cannot resolve destination host"; }
-            });
-            return new UnityWebRequestAsyncOperation { finished = () => task.IsCompleted };
+                catch (HttpRequestException e) { Fail(true, e.Message); }
+            }
+            else Fail(true, "Cannot resolve destination host");
+            return new UnityWebRequestAsyncOperation { done = true };
+        }
+
+        void Fail(bool network, string message)
+        {
+            isNetworkError = network;
+            isHttpError = !network;
+            error = message;
         }
     }
 
