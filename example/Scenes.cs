@@ -22,7 +22,7 @@ public static class Scenes
     static GameObject[] wheelPrefabs;
     static Tile[] tiles;
 
-    public static readonly string[] productIds =
+    static readonly string[] productIds =
         { "gems.pack1", "crowns.pack1", "gems.pack2", "crowns.pack2", "gems.pack3", "crowns.pack3", "gems.pack4", "crowns.pack4" };
 
     public static void Register()

@@ -13,7 +13,7 @@ namespace Facebook.Unity
 {
     public delegate void FacebookDelegate<T>(T result);
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public interface IResult
     {
@@ -45,7 +45,7 @@ namespace Facebook.Unity
     {
         public static AccessToken CurrentAccessToken { get; internal set; }
         public string TokenString { get; internal set; }
-        public string UserId { get; internal set; }
+        internal string UserId { get; set; }
     }
 
     public static class FB

@@ -23,10 +23,7 @@ namespace GooglePlayGames.BasicApi
     }
 }
 
-namespace GooglePlayGames.BasicApi.Events
-{
-    public interface IEvent { }
-}
+namespace GooglePlayGames.BasicApi.Events { public interface IEvent { } }
 
 namespace GooglePlayGames
 {

@@ -8,6 +8,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PlayFab.ClientModels;
@@ -47,7 +48,8 @@ namespace PlayFab
                     server.accounts[account.id] = account;
                 }
                 session = account.id;
-                return new LoginResult { PlayFabId = account.id, NewlyCreated = created };
+                Console.WriteLine("[PlayFab] account " + account.id + (created ? " created" : " found") + " for device " + device + ", " + server.accounts.Count + " on the server");
+                return new LoginResult { PlayFabId = account.id };
             });
 
         public static void GetPlayerProfile(GetPlayerProfileRequest request, Action<GetPlayerProfileResult> resultCallback, Action<PlayFabError> errorCallback) =>
@@ -61,7 +63,6 @@ namespace PlayFab
                 {
                     AccountInfo = new UserAccountInfo
                     {
-                        PlayFabId = a.id,
                         FacebookInfo = a.facebookId == null ? null : new UserFacebookInfo { FacebookId = a.facebookId },
                         GoogleInfo = a.googleId == null ? null : new UserGoogleInfo { GoogleId = a.googleId },
                     }
@@ -105,11 +106,9 @@ namespace PlayFab
         public static void WritePlayerEvent(WriteClientPlayerEventRequest request, Action<WriteEventResponse> resultCallback, Action<PlayFabError> errorCallback) =>
             Call(resultCallback, errorCallback, true, server =>
             {
-                var body = JsonConvert.SerializeObject(request.Body);
-                Find(server, session).events.Add(Need(request.EventName, "EventName") + " " + body);
-                Console.WriteLine("[PlayFab] event " + request.EventName + " " + body);
-                return new WriteEventResponse { EventId = Guid.NewGuid().ToString("N") };
-            });
+                Find(server, session).events.Add(Need(request.EventName, "EventName") + " " + JsonConvert.SerializeObject(request.Body));
+                return new WriteEventResponse();
+            }, request.EventName + " " + JsonConvert.SerializeObject(request.Body));
 
         public static void GetLeaderboard(GetLeaderboardRequest request, Action<GetLeaderboardResult> resultCallback, Action<PlayFabError> errorCallback) =>
             Call(resultCallback, errorCallback, true, server =>
@@ -123,7 +122,6 @@ namespace PlayFab
                     {
                         Position = request.StartPosition + i,
                         StatValue = a.statistics[name],
-                        PlayFabId = a.id,
                         DisplayName = a.displayName,
                         Profile = Profile(a),
                     }).ToList()
@@ -156,10 +154,11 @@ namespace PlayFab
                     default:
                         throw new Failure("CloudScriptNotFound: " + request.FunctionName);
                 }
-                return new ExecuteCloudScriptResult { FunctionName = request.FunctionName, FunctionResult = result };
-            });
+                return new ExecuteCloudScriptResult { FunctionResult = result };
+            }, request.FunctionName);
 
-        static void Call<T>(Action<T> resultCallback, Action<PlayFabError> errorCallback, bool needsLogin, Func<Server, T> run) =>
+        /// <summary>Answers on a later frame and prints the call with its outcome.</summary>
+        static void Call<T>(Action<T> resultCallback, Action<PlayFabError> errorCallback, bool needsLogin, Func<Server, T> run, string detail = "", [CallerMemberName] string call = "") =>
             SdkCallbacks.Post(() =>
             {
                 T result;
@@ -172,9 +171,11 @@ namespace PlayFab
                 }
                 catch (Failure e)
                 {
+                    Console.WriteLine("[PlayFab] " + (call + " " + detail).Trim() + ": " + e.Message);
                     errorCallback?.Invoke(new PlayFabError { ErrorMessage = e.Message });
                     return;
                 }
+                Console.WriteLine("[PlayFab] " + (call + " " + detail).Trim() + ": answered");
                 resultCallback?.Invoke(result);
             });
 
@@ -275,7 +276,7 @@ namespace PlayFab.Json
 namespace PlayFab.ClientModels
 {
     public class LoginWithAndroidDeviceIDRequest { public string AndroidDeviceId; public bool? CreateAccount; }
-    public class LoginResult { public string PlayFabId; public bool NewlyCreated; }
+    public class LoginResult { public string PlayFabId; }
     public class PlayerProfileViewConstraints { public bool ShowDisplayName, ShowAvatarUrl, ShowStatistics, ShowLocations, ShowLinkedAccounts, ShowCreated, ShowLastLogin; }
     public class GetPlayerProfileRequest { public string PlayFabId; public PlayerProfileViewConstraints ProfileConstraints; }
     public class GetPlayerProfileResult { public PlayerProfileModel PlayerProfile; }
@@ -285,7 +286,7 @@ namespace PlayFab.ClientModels
     public class GetAccountInfoResult { public UserAccountInfo AccountInfo; }
     [Serializable] public class UserFacebookInfo { public string FacebookId; }
     [Serializable] public class UserGoogleInfo { public string GoogleId; }
-    [Serializable] public class UserAccountInfo { public string PlayFabId; public UserFacebookInfo FacebookInfo; public UserGoogleInfo GoogleInfo; }
+    [Serializable] public class UserAccountInfo { public UserFacebookInfo FacebookInfo; public UserGoogleInfo GoogleInfo; }
     public class LinkFacebookAccountRequest { public string AccessToken; }
     public class LinkFacebookAccountResult { }
     public class LinkGoogleAccountRequest { public string ServerAuthCode; }
@@ -297,10 +298,10 @@ namespace PlayFab.ClientModels
     public class AddOrUpdateContactEmailRequest { public string EmailAddress; }
     public class AddOrUpdateContactEmailResult { }
     public class WriteClientPlayerEventRequest { public Dictionary<string, object> Body; public string EventName; }
-    public class WriteEventResponse { public string EventId; }
+    public class WriteEventResponse { }
     public class GetLeaderboardRequest { public int? MaxResultsCount; public string StatisticName; public int StartPosition; public PlayerProfileViewConstraints ProfileConstraints; }
     public class GetLeaderboardResult { public List<PlayerLeaderboardEntry> Leaderboard; }
-    [Serializable] public class PlayerLeaderboardEntry { public int Position, StatValue; public string PlayFabId, DisplayName; public PlayerProfileModel Profile; }
+    [Serializable] public class PlayerLeaderboardEntry { public int Position, StatValue; public string DisplayName; public PlayerProfileModel Profile; }
     public class ExecuteCloudScriptRequest { public string FunctionName; public object FunctionParameter; public bool? GeneratePlayStreamEvent; }
-    public class ExecuteCloudScriptResult { public string FunctionName; public object FunctionResult; }
+    public class ExecuteCloudScriptResult { public object FunctionResult; }
 }

@@ -36,7 +36,4 @@ namespace UnityEngine.Purchasing
     }
 }
 
-namespace UnityEngine.Purchasing.Security
-{
-    public class CrossPlatformValidator { }
-}
+namespace UnityEngine.Purchasing.Security { public class CrossPlatformValidator { } }

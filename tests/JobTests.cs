@@ -425,7 +425,7 @@ public class JobTests : GameTest
         Assert.Equal(new byte[] { 1, 2, 3 }, ((Texture2D)UI.avatarsRawImage[0].texture).data);
         Assert.True(UI.avatarsRawImage[0].gameObject.activeSelf);
         Assert.Equal("120", UI.hightScoreTexts[2].text);
-        Assert.Contains("[PlayFab] event EventOpenWindow {\"WindowName\":\"Account\"", Output);
+        Assert.Contains("[PlayFab] WritePlayerEvent EventOpenWindow {\"WindowName\":\"Account\",\"Info\":\"\"}: answered", Output);
     }
 
     [Fact]

@@ -34,7 +34,6 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider { get; internal set; }
-        public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
     }
 
