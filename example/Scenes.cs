@@ -342,7 +342,7 @@ public static class Scenes
     static void Boulder()
     {
         Box("Ground", null, new Vector3(0, -0.5f, 100), new Vector3(20, 1, 220), "Ground");
-        var boulder = Box("Boulder", null, new Vector3(0, 3, 0), new Vector3(2, 2, 2), "Player");
+        var boulder = Box("Boulder", null, new Vector3(0, 3, 0), Vector3.one, "Player");
         boulder.AddComponent<Rigidbody>().mass = 10;
         boulder.AddComponent<Swipe>();
         boulder.AddComponent<BoulderController>().target = Obj("BoulderTarget");

@@ -527,14 +527,15 @@ public class JobTests : GameTest
         Launch();
         Run("scene Boulder", "wait 1");
         var boulder = GameObject.FindWithTag("Player").transform;
-        Assert.Equal(1, boulder.position.y, 1);
+        Assert.Equal(0.5f, boulder.position.y, 1);
         Assert.Equal(5, boulder.GetComponent<Rigidbody>().velocity.z, 1);
         Run("swipe up", "wait 0.2");
-        Assert.True(boulder.position.y > 1.5f);
+        Assert.True(boulder.position.y > 1);
         Run("wait 2", "swipe down");
         Assert.Equal(0.5f, boulder.localScale.x);
         Run("wait 1.6");
         Assert.Equal(1, boulder.localScale.x);
+        Assert.Equal(0.5f, boulder.position.y, 1);
         Run("tilt 0.5", "wait 1");
         Assert.True(boulder.position.x > 1);
     }

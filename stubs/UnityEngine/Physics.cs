@@ -45,7 +45,7 @@ namespace UnityEngine
             var before = bounds;
             transform.position += motion;
             foreach (var other in Physics.Solids(this))
-                if (motion.y <= 0 && Physics.Overlap(bounds, other.bounds, 0) && before.min.y >= other.bounds.max.y - 0.05f)
+                if (motion.y <= 0 && Physics.Overlap(bounds, other.bounds, 0) && Physics.Above(before, other.bounds))
                     transform.position += Vector3.up * (other.bounds.max.y - bounds.min.y);
             foreach (var other in Physics.Solids(this))
                 if (Physics.Overlap(bounds, other.bounds, 0.01f))
@@ -115,6 +115,9 @@ namespace UnityEngine
             a.min.y <= b.max.y + tolerance && a.max.y >= b.min.y - tolerance &&
             a.min.z <= b.max.z + tolerance && a.max.z >= b.min.z - tolerance;
 
+        /// <summary>Came down onto the other box, or sits with its centre above its top: set on it.</summary>
+        internal static bool Above(Bounds before, Bounds other) => before.min.y >= other.max.y - 0.05f || before.center.y >= other.max.y;
+
         internal static List<Collider> Solids(Collider self) =>
             Engine.colliders.Where(c => c != self && c.live && !c.isTrigger).ToList();
 
@@ -140,7 +143,7 @@ namespace UnityEngine
                 rb.transform.position += rb.velocity * dt;
                 if (col == null || col.isTrigger || !col.live) continue;
                 foreach (var other in Solids(col))
-                    if (Overlap(col.bounds, other.bounds, 0) && before.min.y >= other.bounds.max.y - 0.05f)
+                    if (Overlap(col.bounds, other.bounds, 0) && Above(before, other.bounds))
                     {
                         rb.transform.position += Vector3.up * (other.bounds.max.y - col.bounds.min.y);
                         rb.velocity.y = Math.Max(rb.velocity.y, 0);
