@@ -392,10 +392,10 @@ public static class Scenes
     static Tile[] Tiles => tiles ??= Engine.Prefab(() =>
     {
         var impact = Obj("Impact");
-        var gem = Pickup(impact, ResourceType.Gems, 0);
-        var crown = Pickup(impact, ResourceType.Crowns, 0);
-        var timedGem = Pickup(impact, ResourceType.Gems, 3);
-        var timedCrown = Pickup(impact, ResourceType.Crowns, 3);
+        var gem = Pickup(ResourceType.Gems, 0);
+        var crown = Pickup(ResourceType.Crowns, 0);
+        var timedGem = Pickup(ResourceType.Gems, 3);
+        var timedCrown = Pickup(ResourceType.Crowns, 3);
         var crate = Breakable("Crate", impact, new Vector3(0, 0.75f, 0), new Vector3(1.5f, 1.5f, 1.5f), 20);
         var low = Breakable("LowObstacle", impact, new Vector3(0, 0.5f, 0), new Vector3(20, 1, 1), 50);
         var high = Breakable("HighObstacle", impact, new Vector3(0, 1.9f, 0), new Vector3(20, 2.2f, 1), 50);
@@ -465,7 +465,7 @@ public static class Scenes
         tutorial.showTutorialUIOntriggerIndex = index;
     }
 
-    static GameObject Pickup(GameObject impact, ResourceType type, float interval)
+    static GameObject Pickup(ResourceType type, float interval)
     {
         var pickup = Box((interval > 0 ? "Timed" : "") + type, null, new Vector3(0, 0.5f, 0), new Vector3(0.8f, 0.8f, 0.8f), trigger: true);
         pickup.AddComponent<Animator>();
@@ -473,7 +473,6 @@ public static class Scenes
         var collectable = pickup.AddComponent<Collectable>();
         collectable.resourceType = type;
         collectable.displayTimeInterval = interval;
-        collectable.FloatingText = impact;
         return pickup;
     }
 
