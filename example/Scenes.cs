@@ -445,6 +445,7 @@ public static class Scenes
     {
         var tile = Obj(name);
         Box("Ground", tile.transform, new Vector3(0, -0.5f, 17.5f), new Vector3(20, 1, 35), "Ground");
+        foreach (var side in new[] { -10.5f, 10.5f }) Box("Wall", tile.transform, new Vector3(side, 2.5f, 17.5f), new Vector3(1, 6, 35));
         content(tile.transform);
         return tile;
     }

@@ -93,7 +93,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job05_Controls_SteerByDragJumpAndCrouch()
+    public void Job05_Controls_SteerByDragJumpAndCrouchAlongTheTrack()
     {
         Launch();
         Play(2);
@@ -110,6 +110,10 @@ public class JobTests : GameTest
         Assert.True(Motor.transform.localScale.x < 0.65f);
         Run("wait 2.5");
         Assert.True(Motor.transform.localScale.x > 0.95f);
+
+        Run("drag 0.5", "wait 3", "release");
+        Assert.Equal(9.5f, Motor.transform.position.x, 1);
+        Assert.Equal(0.5f, Motor.transform.position.y, 1);
     }
 
     [Fact]

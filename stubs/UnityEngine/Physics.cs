@@ -39,7 +39,10 @@ namespace UnityEngine
 
     public class CharacterController : Collider
     {
-        /// <summary>Moves, stands on what it comes down onto, and reports each solid collider it touches.</summary>
+        /// <summary>
+        /// Moves, stands on what it comes down onto, is stopped sideways by what it comes up against
+        /// from the side, and reports each solid collider it touches.
+        /// </summary>
         public void Move(Vector3 motion)
         {
             var before = bounds;
@@ -47,6 +50,9 @@ namespace UnityEngine
             foreach (var other in Physics.Solids(this))
                 if (motion.y <= 0 && Physics.Overlap(bounds, other.bounds, 0) && Physics.Above(before, other.bounds))
                     transform.position += Vector3.up * (other.bounds.max.y - bounds.min.y);
+            foreach (var other in Physics.Solids(this))
+                if (Physics.Overlap(bounds, other.bounds, 0) && !Physics.Above(before, other.bounds) && (before.max.x <= other.bounds.min.x + 0.01f || before.min.x >= other.bounds.max.x - 0.01f))
+                    transform.position += new Vector3(before.center.x < other.bounds.center.x ? other.bounds.min.x - bounds.max.x : other.bounds.max.x - bounds.min.x, 0, 0);
             foreach (var other in Physics.Solids(this))
                 if (Physics.Overlap(bounds, other.bounds, 0.01f))
                     Engine.Send(gameObject, "OnControllerColliderHit", new ControllerColliderHit { collider = other, point = other.bounds.ClosestPoint(bounds.center) });
