@@ -123,14 +123,14 @@ public class PlayerLevels : MonoBehaviour {
   }
 
   public int GetPlayerGameLevel() {
-    // The first game level with no stars is the current one. If every level has stars, the result
-    // is 0.
+    // The first game level with no stars is the current one. If every level has stars, the last
+    // level is.
     for (int i = 0; i < playerData.gameLevelsStars.Count; i++) {
       if (playerData.gameLevelsStars[i] == 0) {
         return i;
       }
     }
-    return 0;
+    return playerData.gameLevelsStars.Count - 1;
   }
 
   public void Victory(int _gameLevel, int victoryStars, int victoryScore) {

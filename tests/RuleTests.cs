@@ -121,6 +121,24 @@ public class RuleTests : GameTest
         Assert.Equal(2, GameManager.instance.playGameLevel);
     }
 
+    [Fact] // job 3: once every level has stars, all stay open and the first win of the last one moves the avatar to it
+    public void LevelMap_EveryLevelWonLeavesEveryLevelOpen()
+    {
+        Launch();
+        Play(3);
+        Run("wait 0.5");
+        GameManager.instance.score = 900;
+        GameManager.instance.VictoryLevel();
+        Run("click VictoryContinue", "wait 6");
+        Assert.Empty(exceptions);
+        var levels = UI.buttonGameLevels;
+        Assert.All(levels, level => Assert.False(level.locked.activeSelf));
+        Assert.Equal(new[] { 1, 1, 3 }, levels.Select(level => level.victoryStars.Count(s => s.activeSelf)));
+        Assert.Equal(levels[2].transform.position + new Vector3(0, 35), UI.playerAvatarPosition.position);
+        Run("click Level2");
+        Assert.Equal(1, GameManager.instance.playGameLevel);
+    }
+
     [Fact] // job 15: the cost rises with the level and the top level ends the upgrades
     public void Upgrades_CostByLevelAndTheTopLevelCap()
     {
