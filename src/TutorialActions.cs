@@ -31,6 +31,9 @@ public class TutorialActions : MonoBehaviour
     /// </summary>
     private void OnTriggerEnter(Collider other)
     {
+        // After "don't show again", the steps 1 to 5 neither show their panel nor pause the player.
+        if (PlayerPrefs.GetInt("DontShowTutorials") == 1 && tutorialIndex >= 1 && tutorialIndex <= 5) return;
+
         if(showTutorialUIOntrigger && !_showTutorialUIOntrigger)
         {
             Tutorials.instance.ShowTutorialUI(showTutorialUIOntriggerIndex);

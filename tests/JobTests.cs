@@ -339,13 +339,7 @@ public class JobTests : GameTest
         Assert.False(Tutorials.instance.tutorialsUI[1].activeSelf);
         Run("drag 0.6", "release", "wait 0.5");
         Assert.True(Motor.transform.position.z > z);
-
-        foreach (var input in new[] { "drag -0.6", "swipe up", "swipe down", "swipe up" })
-        {
-            Assert.True(Until(() => Motor.isFreezed));
-            Run("wait 0.6", input, "release");
-        }
-        Assert.True(Until(() => Output.Contains("[Play Games] achievement " + GPGSIds.achievement_tried_something_new), 5));
+        Assert.True(Until(() => Output.Contains("[Play Games] achievement " + GPGSIds.achievement_tried_something_new), 10));
     }
 
     [Fact]

@@ -175,6 +175,25 @@ public class RuleTests : GameTest
         Assert.InRange(Time.time - start, 11.9f, 12.2f);
     }
 
+    [Fact] // job 16: silenced, no step shows or holds the wheel; tap code 1111 and a relaunch bring them back
+    public void Tutorials_SilencedStepsNeitherShowNorHoldUntilTheResetCode()
+    {
+        Launch();
+        PlayerPrefs.SetInt("DontShowTutorials", 1);
+        Run("click Play", "wait 0.5", "click Level1");
+        for (float z = 0; z < 200; z = Motor.transform.position.z)
+        {
+            Run("wait 0.5");
+            Assert.True(Motor.transform.position.z > z);
+            Assert.DoesNotContain(Tutorials.instance.tutorialsUI, panel => panel.activeSelf);
+        }
+        Run("click Pause", "click PauseMainMenu", "wait 3", "click Tap1", "click Tap1", "click Tap1", "click Tap1", "click TapCheck");
+        Launch();
+        Run("click Play", "wait 0.5", "click Level1");
+        Assert.True(Until(() => Motor.isFreezed));
+        Assert.True(Tutorials.instance.tutorialsUI[1].activeSelf);
+    }
+
     [Fact] // job 17: a code runs only when length and order both match
     public void TapCodes_MatchOnlyOnTheWholeSequence()
     {
