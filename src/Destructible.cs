@@ -20,6 +20,7 @@ public class Destructible : MonoBehaviour
     public static int nbDestroyed;
     public static int multiplicatorPerfect;
     public static int scorePerfect;
+    static Destructible lastDestroyed;
 
     public Vector3 scoreOffset;
 
@@ -110,12 +111,15 @@ public class Destructible : MonoBehaviour
 
 
             // Each new destruction restarts the 1.8 s timer, so the bonus is paid only after a
-            // pause of that length. The Invoke runs on this object, which is destroyed after 3 s.
-            if (IsInvoking("CalcPerfectScrore"))
+            // pause of that length. The Invoke runs on the last object destroyed, which leaves its
+            // tile so that it lives its 3 s even when the tile behind is deleted.
+            if (lastDestroyed != null && lastDestroyed.IsInvoking("CalcPerfectScrore"))
             {
-                CancelInvoke("CalcPerfectScrore");
+                lastDestroyed.CancelInvoke("CalcPerfectScrore");
             }
 
+            lastDestroyed = this;
+            transform.SetParent(null);
             Invoke("CalcPerfectScrore", 1.8f);
         }
 

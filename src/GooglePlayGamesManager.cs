@@ -85,7 +85,7 @@ public class GooglePlayGamesManager : MonoBehaviour{
   }
 
   public static void IncrementAchievement(string id, int stepsToIncrement){
-    Social.ReportProgress(id, stepsToIncrement, success => {
+    PlayGamesPlatform.Instance.IncrementAchievement(id, stepsToIncrement, success => {
 
     });
   }

@@ -124,9 +124,9 @@ public class PlayerMotor : MonoBehaviour
 			dutchAngle = 0;
 			rotationAngle = 0;
 			//control pour le tuto
-			Quaternion quatRotTargert = Quaternion.FromToRotation(transform.position, moveToTarget.position);
+			Quaternion quatRotTargert = Quaternion.FromToRotation(Vector3.forward, moveToTarget.position - transform.position);
 			Debug.Log("quaternion  =" + quatRotTargert);
-			rotationAngle = quatRotTargert.y;
+			rotationAngle = Mathf.Asin(quatRotTargert.y) * 2 * Mathf.Rad2Deg;
 		} else {
 			// apply no rotation
 			dutchAngle = 0;

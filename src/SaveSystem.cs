@@ -35,7 +35,7 @@ public class SaveSystem : MonoBehaviour
     public void SavePlayer(PlayerData playerData = null)
     {
         BinaryFormatter formatter = new BinaryFormatter();
-        FileStream stream = new FileStream(path, FileMode.Create);
+        using FileStream stream = new FileStream(path, FileMode.Create);
 
         if (playerData == null)
         {
@@ -55,7 +55,7 @@ public class SaveSystem : MonoBehaviour
         if (File.Exists(path))
         {
             BinaryFormatter formatter = new BinaryFormatter();
-            FileStream stream = new FileStream(path, FileMode.Open);
+            using FileStream stream = new FileStream(path, FileMode.Open);
 
             data = formatter.Deserialize(stream) as PlayerData;
             stream.Close();
@@ -68,7 +68,7 @@ public class SaveSystem : MonoBehaviour
 
         if (data.levelFeatures == null || data.gameLevelsStars == null)
         {
-            PlayerLevels.instance.playerData = CreateNewPlayerData();
+            PlayerLevels.instance.playerData = data = CreateNewPlayerData();
             Debug.Log("<b><color=red>(SaveSystem) Error: Local playerData format incorect !</color></b>");
         }
         else
@@ -79,9 +79,9 @@ public class SaveSystem : MonoBehaviour
             {
                 Debug.Log("<b>GameManager.instance == null</b>");
             }
-            InitPlayerCoroutine = StartInitPlayer();
-            StartCoroutine(InitPlayerCoroutine);
         }
+        InitPlayerCoroutine = StartInitPlayer();
+        StartCoroutine(InitPlayerCoroutine);
 
         PlayerLevels.instance.playerData.CorrectionData();
         Debug.Log("(SaveSystem) Player local Data Loaded! ");

@@ -72,7 +72,7 @@ public class TileManager : MonoBehaviour
         }
 
         // Deacitvate All Obstacles (for menu mode)
-        for (int i = 0; i < amountTilesOnScreen; i++)
+        for (int i = 0; i < activeTiles.Count; i++)
         {
             var obstacles = activeTiles[i].GetComponentsInChildren<Obstacle>();
             foreach (Obstacle o in obstacles)

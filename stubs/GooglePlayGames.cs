@@ -48,6 +48,7 @@ namespace GooglePlayGames
         static readonly Dictionary<string, string> codes = new Dictionary<string, string>();
         readonly Dictionary<string, double> achievements = new Dictionary<string, double>();
         readonly Dictionary<string, long> scores = new Dictionary<string, long>();
+        readonly Dictionary<string, int> steps = new Dictionary<string, int>();
         readonly PlayGamesLocalUser user = new PlayGamesLocalUser();
 
         public static bool DebugLogEnabled;
@@ -87,6 +88,16 @@ namespace GooglePlayGames
             {
                 achievements[achievementID] = Math.Max(progress, achievements.TryGetValue(achievementID, out var p) ? p : 0);
                 Console.WriteLine("[Play Games] achievement " + achievementID + " " + progress + "%");
+            }
+            callback?.Invoke(user.authenticated);
+        }
+
+        public void IncrementAchievement(string achievementID, int stepsToIncrement, Action<bool> callback)
+        {
+            if (user.authenticated)
+            {
+                steps[achievementID] = stepsToIncrement + (steps.TryGetValue(achievementID, out var s) ? s : 0);
+                Console.WriteLine("[Play Games] achievement " + achievementID + " +" + stepsToIncrement + " steps, " + steps[achievementID] + " in all");
             }
             callback?.Invoke(user.authenticated);
         }

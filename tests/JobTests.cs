@@ -27,6 +27,14 @@ public class JobTests : GameTest
         Launch();
         Assert.Equal("GoldenWheel(Clone)", Motor.wheel.name);
         Assert.Single(Motor.GetComponentsInChildren<Wheel>());
+
+        // A save without levels is replaced by new player data, whose wheel is put on with its armour.
+        PlayfabManager.instance.playFabId = null;
+        SaveSystem.instance.SavePlayer(new PlayerData());
+        Launch();
+        Assert.Equal(new[] { 0, 0, 0 }, Data.gameLevelsStars);
+        Assert.Equal("ClassicWheel(Clone)", Motor.wheel.name);
+        Assert.Single(Motor.wheel.armorsGO, armor => armor.activeSelf);
         Assert.Empty(exceptions);
     }
 
@@ -90,6 +98,15 @@ public class JobTests : GameTest
         Assert.True(Motor.speed > start + 0.3f);
         Assert.Equal(Motor.transform.position.z / 350, UI.gameLevelProgressBar.fillAmount, 2);
         Assert.Equal("x" + (Motor.speed / 17).ToString("0.0"), UI.modifierTexts[0].text);
+
+        // A level of fewer tiles than are kept ahead is built whole and played.
+        Run("click Pause", "click PauseMainMenu", "wait 1");
+        var level = TileManager.instance.gameLevels[1];
+        level.patternGameLevel = level.patternGameLevel.Take(3).ToArray();
+        Play(2);
+        Run("wait 0.5");
+        Assert.Equal(new[] { "Start(Clone)", "Crates(Clone)", "Group(Clone)" }, TileManager.instance.parentGameObject.transform.Cast<Transform>().Select(t => t.name));
+        Assert.True(Motor.transform.position.z > 5);
     }
 
     [Fact]
@@ -128,12 +145,15 @@ public class JobTests : GameTest
         Assert.Equal(1.2f, CameraController.instance.cameraNoise.m_AmplitudeGain);
         Assert.Single(Object.FindObjectsOfType<Destructible>(), d => d.destroyedVersion != null && d.destroyedVersion.activeSelf);
 
-        // Ten crates in a row: the multiplier 2 shows, then pays once the smashing stops.
+        // Twelve crates in a row: the multiplier 2 shows at the tenth, and the whole streak is paid
+        // once, when the smashing has stopped for 1.8 s.
         Assert.True(Until(() => UI.perfectUI.activeSelf, 10));
         Assert.Equal("<size=15>x</size> 2.0 = 400", UI.perfectAmountText.text);
-        var before = GameManager.instance.score;
-        Assert.True(Until(() => GameManager.instance.score > before + 40, 5));
-        Assert.True(GameManager.instance.score >= before + 440);
+        Assert.True(Until(() => GameManager.instance.score >= 240, 2));
+        Run("wait 1.5");
+        Assert.Equal(240, GameManager.instance.score);
+        Assert.True(Until(() => GameManager.instance.score > 240, 1));
+        Assert.Equal(240 + 2 * 240, GameManager.instance.score);
     }
 
     [Fact]
@@ -214,7 +234,14 @@ public class JobTests : GameTest
     {
         Launch();
         PlayThroughTutorials();
+        // Held against the right wall up to the first trigger, the wheel is steered in toward the bonfire.
+        Assert.True(Until(() => Motor.transform.position.z > 340, 40));
+        Run("drag 0.5");
+        Assert.True(Until(() => Motor.moveToTarget != null));
+        Run("release");
+        Assert.True(Motor.transform.position.x > 8.5f);
         Assert.True(Until(() => UI.victoryUI.activeSelf, 40));
+        Assert.InRange(Motor.transform.position.x, 3, 7);
         Assert.True(Named("Fireworks").Length == 1);
         Assert.True(Motor.isFreezed);
         Assert.True(MusicsManager.instance.victoryMusic.isPlaying);

@@ -239,7 +239,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public string url;
         public DownloadHandler downloadHandler;
@@ -267,6 +267,9 @@ namespace UnityEngine.Networking
             else Fail(true, "Cannot resolve destination host");
             return new UnityWebRequestAsyncOperation { done = true };
         }
+
+        /// <summary>Nothing native to release here.</summary>
+        public void Dispose() { }
 
         void Fail(bool network, string message)
         {

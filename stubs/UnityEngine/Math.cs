@@ -105,6 +105,8 @@ namespace UnityEngine
 
     public static class Mathf
     {
+        public const float Rad2Deg = (float)(180 / Math.PI);
+        public static float Asin(float f) => (float)Math.Asin(f);
         public static float Round(float f) => (float)Math.Round(f);
         public static float Abs(float f) => Math.Abs(f);
         public static int Abs(int value) => Math.Abs(value);
