@@ -90,7 +90,7 @@ public class ButtonGameLevel : MonoBehaviour
     {
         // Checks again at click time, so a stale or locked button cannot start a level it should
         // not.
-        if (PlayerLevels.instance.playerData == null || level > PlayerLevels.instance.GetPlayerGameLevel())
+        if (PlayerLevels.instance == null || PlayerLevels.instance.playerData == null || level > PlayerLevels.instance.GetPlayerGameLevel())
         {
             return;
         }

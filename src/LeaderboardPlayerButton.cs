@@ -48,7 +48,7 @@ public class LeaderboardPlayerButton : MonoBehaviour
   }
 
   IEnumerator DownloadAvatarsImage(string MediaUrl){
-    UnityWebRequest request = UnityWebRequestTexture.GetTexture(MediaUrl);
+    using UnityWebRequest request = UnityWebRequestTexture.GetTexture(MediaUrl);
     yield return request.SendWebRequest();
     if (request.isNetworkError || request.isHttpError)
     {

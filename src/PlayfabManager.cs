@@ -54,11 +54,11 @@ public class PlayfabManager : MonoBehaviour
         GetAccountInfo(null, (resultAccount) =>
         {
             isLogining = false;
-            if (acountInfo.FacebookInfo != null && acountInfo.FacebookInfo.FacebookId != null)
+            if (resultAccount && acountInfo.FacebookInfo != null && acountInfo.FacebookInfo.FacebookId != null)
             {
                 FacebookManager.instance.StartLogin();
             }
-            if (acountInfo.GoogleInfo != null && acountInfo.GoogleInfo.GoogleId != null)
+            if (resultAccount && acountInfo.GoogleInfo != null && acountInfo.GoogleInfo.GoogleId != null)
             {
                 GooglePlayGamesManager.StartLogin();
             }
@@ -252,7 +252,7 @@ public class PlayfabManager : MonoBehaviour
 
         PlayFabClientAPI.ExecuteCloudScript(request, (result) =>
         {
-            ((PlayFab.Json.JsonObject)result.FunctionResult).TryGetValue("messageValue", out object value);
+            (result.FunctionResult as PlayFab.Json.JsonObject ?? new PlayFab.Json.JsonObject()).TryGetValue("messageValue", out object value);
             Debug.Log("The player's Stats updated : " + value);
         }, (error) =>
         {
@@ -275,7 +275,7 @@ public class PlayfabManager : MonoBehaviour
 
         PlayFabClientAPI.ExecuteCloudScript(request, (cloudResult) =>
         {
-            PlayFab.Json.JsonObject jsonResult = (PlayFab.Json.JsonObject)cloudResult.FunctionResult;
+            PlayFab.Json.JsonObject jsonResult = cloudResult.FunctionResult as PlayFab.Json.JsonObject ?? new PlayFab.Json.JsonObject();
 			jsonResult.TryGetValue("success", out object success);
 
 			// Get cloud player
@@ -329,7 +329,7 @@ public class PlayfabManager : MonoBehaviour
 
         PlayFabClientAPI.ExecuteCloudScript(request, (cloudResult) =>
         {
-            PlayFab.Json.JsonObject jsonResult = (PlayFab.Json.JsonObject)cloudResult.FunctionResult;
+            PlayFab.Json.JsonObject jsonResult = cloudResult.FunctionResult as PlayFab.Json.JsonObject ?? new PlayFab.Json.JsonObject();
 			jsonResult.TryGetValue("success", out object success);
             jsonResult.TryGetValue("result", out object result);
         }, (error) =>

@@ -341,7 +341,7 @@ public class UIManger : MonoBehaviour
 
     IEnumerator DownloadAvatarsImage(string MediaUrl)
     {
-        UnityWebRequest request = UnityWebRequestTexture.GetTexture(MediaUrl);
+        using UnityWebRequest request = UnityWebRequestTexture.GetTexture(MediaUrl);
         yield return request.SendWebRequest();
         if (request.isNetworkError || request.isHttpError)
         {
@@ -563,7 +563,7 @@ public class UIManger : MonoBehaviour
     #region Achievements
     public void ShowAchievements()
     {
-        PlayfabManager.instance.EventOpenWindow("Wheels", "");
+        PlayfabManager.instance.EventOpenWindow("Achievements", "");
 
         GooglePlayGamesManager.ShowAchievementsUI();
     }
@@ -1103,9 +1103,14 @@ public class UIManger : MonoBehaviour
             PlayfabManager.instance.StartLogin();
         }
 
-        // The profile is read right after starting the login, so on first launch it may still hold
-        // the old or empty values.
-        if (PlayfabManager.instance.playerProfile.AvatarUrl != "")
+        // The profile is read right after starting the login, so on first launch it may not be
+        // loaded yet; GetPlayerProfile calls this again once it is.
+        if (PlayfabManager.instance.playerProfile == null)
+        {
+            return;
+        }
+
+        if (!string.IsNullOrEmpty(PlayfabManager.instance.playerProfile.AvatarUrl))
         {
             SetAvatarsImage(PlayfabManager.instance.playerProfile.AvatarUrl);
         }
