@@ -439,8 +439,13 @@ public class UIManger : MonoBehaviour
 
         RewardUI.SetActive(true);
 
-        // The coroutine is kept in a field, but a new reward overwrites it without stopping the
-        // old one, so two rewards can run and each hides the panel on its own timer.
+        // A new reward stops the previous one, so an earlier reward's timer cannot hide the new
+        // reward's panel.
+        if (CreateFloatingResourceTextCoroutine != null)
+        {
+            StopCoroutine(CreateFloatingResourceTextCoroutine);
+        }
+
         CreateFloatingResourceTextCoroutine = CreateFloatingResourcesText(ressourceType, amount);
         StartCoroutine(CreateFloatingResourceTextCoroutine);
 

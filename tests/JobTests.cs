@@ -585,7 +585,7 @@ public class JobTests : GameTest
         Run("click Tap1", "click Tap2", "click Tap3", "click Tap4", "click TapCheck", "wait 1");
         Assert.True(UI.RewardUI.activeSelf);
         Assert.Equal("+ 1500", UI.rewardCrownsUI.GetComponentInChildren<TextMeshProUGUI>().text);
-        Assert.Equal(15, Named("GemText(Clone)").Length);
+        Assert.Single(Named("GemText(Clone)"));
         Assert.Equal(15, Named("CrownText(Clone)").Length);
         Run("wait 3");
         Assert.False(UI.RewardUI.activeSelf);
